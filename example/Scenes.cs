@@ -357,7 +357,7 @@ public static class Scenes
         menu.m_CueButtonClick.m_Clip = s_Clips["click"];
 
         menu.m_MenuMain = Node("Main", canvas);
-        Text("Title", menu.m_MenuMain.transform, "Raider Sweep");
+        Text("Title", menu.m_MenuMain.transform, "Main Menu");
         MakeButton("Play", menu.m_MenuMain.transform, menu.ToBossSelect);
         MakeButton("How To Play", menu.m_MenuMain.transform, menu.ToHowToPlay);
         MakeButton("Quit", menu.m_MenuMain.transform, menu.QuitGame);
