@@ -52,6 +52,9 @@ public abstract class GameTest
     protected static int Count(string prefab) => FindAll<Transform>().Count(t => t.name == prefab + "(Clone)");
     protected static AudioSource Sound(string clip) => FindAll<AudioSource>().FirstOrDefault(s => s.isPlaying && s.clip.name == clip);
 
+    protected static Transform Barrel(Hardpoint hardpoint) =>
+        hardpoint.GetComponentsInChildren<Transform>().First(t => t.name == "Barrel(Clone)");
+
     protected static void StartLevel(string level = "Outpost", string ship = "Gunship") =>
         Run("click Play", "click " + level, "click " + ship, "wait 1");
 

@@ -130,7 +130,7 @@ public class JobTests : GameTest
         StartLevel();
         Hardpoint gun = Player.Hardpoints.First(h => h.m_IsFixedMount);
         Hardpoint turret = Player.Hardpoints.First(h => !h.m_IsFixedMount);
-        Run("mouse 1800 540", "press <Mouse>/leftButton", "press <Mouse>/rightButton", "wait 6");
+        Run("stick <Gamepad>/rightStick 0 -1", "mouse 1800 540", "wait 30", "press <Mouse>/leftButton", "press <Mouse>/rightButton", "wait 6");
         Assert.Equal("charging", ChargeBar(gun));
         Assert.Equal(1, gun.GetComponentsInChildren<Transform>().Count(t => t.name == "ChargeGlow(Clone)"));
         Run("wait 10");
@@ -143,7 +143,7 @@ public class JobTests : GameTest
         Run("wait 60");
         Assert.True(Count("Reloaded") >= 1);
         Vector3 aim = (Find<MouseReticle>().TargetPosition - turret.transform.position).normalized;
-        Assert.InRange(Vector3.Angle(turret.transform.GetChild(0).forward, aim), 0f, 10f);
+        Assert.InRange(Vector3.Angle(Barrel(turret).forward, aim), 0f, 10f);
     }
 
     [Fact]

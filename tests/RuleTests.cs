@@ -37,11 +37,11 @@ public class RuleTests : GameTest
         Ship flagship = ShipNamed("Flagship");
         Hardpoint turret = flagship.Hardpoints.First(h => !h.m_IsFixedMount);
         MovePlayer(0f, 33f);
-        Frames(60, () => Assert.InRange(Vector3.Angle(turret.transform.GetChild(0).forward, turret.transform.forward), 0f, 10f));
+        Frames(60, () => Assert.InRange(Vector3.Angle(Barrel(turret).forward, turret.transform.forward), 0f, 10f));
         flagship.TakeDamage(1f);
         Run("wait 300");
         Vector3 toPlayer = Player.m_Transform.position - turret.transform.position;
-        Assert.InRange(Vector3.Angle(turret.transform.GetChild(0).forward, toPlayer), 0f, 25f);
+        Assert.InRange(Vector3.Angle(Barrel(turret).forward, toPlayer), 0f, 25f);
     }
 
     [Fact]
