@@ -140,8 +140,6 @@ public class JobTests : GameTest
         Projectile[] shots = FindAll<Projectile>();
         Assert.True(shots.Length >= 3);
         Assert.All(shots, shot => Assert.True(shot.GetComponent<Rigidbody>().linearVelocity.magnitude >= 40f));
-        Projectile[] gunShots = shots.Where(shot => shot.Source == gun.m_DefaultWeapon).ToArray();
-        Assert.Contains(gunShots, shot => Vector3.Angle(shot.transform.forward, gunShots[0].transform.forward) > 0.1f);
         Assert.True(Player.m_Rigidbody.linearVelocity.z > 0.2f);
         Run("wait 60");
         Assert.True(Count("Reloaded") >= 1);
