@@ -4,39 +4,35 @@ using System;
 
 namespace UnityEngine
 {
-    public class PropertyAttribute : Attribute
-    {
-    }
-
-    public sealed class HeaderAttribute : PropertyAttribute
+    public sealed class HeaderAttribute : Attribute
     {
         public HeaderAttribute(string header)
         {
         }
     }
 
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed class RangeAttribute : Attribute
     {
         public RangeAttribute(float min, float max)
         {
         }
     }
 
-    public sealed class MinAttribute : PropertyAttribute
+    public sealed class MinAttribute : Attribute
     {
         public MinAttribute(float min)
         {
         }
     }
 
-    public sealed class TextAreaAttribute : PropertyAttribute
+    public sealed class TextAreaAttribute : Attribute
     {
         public TextAreaAttribute(int minLines, int maxLines)
         {
         }
     }
 
-    public sealed class ColorUsageAttribute : PropertyAttribute
+    public sealed class ColorUsageAttribute : Attribute
     {
         public ColorUsageAttribute(bool showAlpha, bool hdr)
         {

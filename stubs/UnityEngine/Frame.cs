@@ -208,6 +208,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
+                    // As in Unity, the exception is logged and the whole coroutine ends.
                     Debug.LogException(e);
                     more = false;
                     coroutine.m_Stack.Clear();

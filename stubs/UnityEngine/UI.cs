@@ -12,9 +12,6 @@ namespace UnityEngine
     {
         internal static GameObject s_Pointer;
 
-        /// <summary> The object under the pointer, or null. </summary>
-        public static GameObject Pointer => s_Pointer;
-
         /// <summary> Moves the pointer onto target (null: onto nothing): the old object gets OnPointerExit, the new one OnPointerEnter. </summary>
         public static void MovePointer(GameObject target)
         {
