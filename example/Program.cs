@@ -175,7 +175,8 @@ public static class Program
         }
     }
 
-    private static string ColorName(Color color)
+    /// <summary> The charge configuration's name for a colour, as the screen shows it. </summary>
+    public static string ColorName(Color color)
     {
         WeaponChargeConfiguration config = Scenes.ChargeConfig;
         var names = new (Color, string)[]

@@ -60,14 +60,12 @@ public abstract class GameTest
 
     protected static void MovePlayer(float x, float z) => Player.m_Transform.position = new Vector3(x, 0f, z);
 
+    /// <summary> The charge bar's front colour, named as the screen names it. </summary>
     protected static string ChargeBar(Hardpoint hardpoint)
     {
         var block = new MaterialPropertyBlock();
         hardpoint.m_ChargeBar.GetPropertyBlock(block);
-        WeaponChargeConfiguration config = Scenes.ChargeConfig;
-        Color front = block.GetColor("_ColorPositive");
-        return front.Equals(config.m_ColorReady) ? "ready" : front.Equals(config.m_ColorChargeCold) ? "charging"
-            : front.Equals(config.m_ColorFiring) ? "firing" : front.Equals(config.m_ColorReloadCold) ? "reloading" : front.ToString();
+        return Program.ColorName(block.GetColor("_ColorPositive"));
     }
 
     /// <summary> A shot as a hardpoint fires it, from the owner's first weapon. </summary>

@@ -131,12 +131,12 @@ public class JobTests : GameTest
         Hardpoint gun = Player.Hardpoints.First(h => h.m_IsFixedMount);
         Hardpoint turret = Player.Hardpoints.First(h => !h.m_IsFixedMount);
         Run("stick <Gamepad>/rightStick 0 -1", "mouse 1800 540", "wait 30", "press <Mouse>/leftButton", "press <Mouse>/rightButton", "wait 6");
-        Assert.Equal("charging", ChargeBar(gun));
+        Assert.Equal("charge-cold", ChargeBar(gun));
         Assert.Equal(1, gun.GetComponentsInChildren<Transform>().Count(t => t.name == "ChargeGlow(Clone)"));
         Run("wait 10");
         Assert.Equal("firing", ChargeBar(gun));
         Run("wait 30");
-        Assert.Equal("reloading", ChargeBar(gun));
+        Assert.Equal("reload-cold", ChargeBar(gun));
         Projectile[] shots = FindAll<Projectile>();
         Assert.True(shots.Length >= 3);
         Assert.All(shots, shot => Assert.True(shot.GetComponent<Rigidbody>().linearVelocity.magnitude >= 40f));

@@ -24,7 +24,7 @@ public class RuleTests : GameTest
         StartLevel();
         Run("mouse 1800 540", "wait 30", "press <Mouse>/leftButton", "wait 14", "release <Mouse>/leftButton", "wait 30");
         Assert.Equal(3, FindAll<Projectile>().Length);
-        Assert.Equal("reloading", ChargeBar(Gun));
+        Assert.Equal("reload-cold", ChargeBar(Gun));
         Run("wait 60");
         Assert.Equal("ready", ChargeBar(Gun));
         Assert.Equal(3, FindAll<Projectile>().Length);
