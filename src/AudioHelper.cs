@@ -74,7 +74,7 @@ public static class AudioHelper
 
         // Kept across scene loads, so a click played just before LoadScene still finishes.
         GameObject.DontDestroyOnLoad(go);
-        // Allows one second of slack beyond the clip length before cleanup.
-        GameObject.Destroy(go, 1.0f + clip.length);
+        // Allows one second of slack beyond the playback time, the clip length divided by the pitch.
+        GameObject.Destroy(go, 1.0f + clip.length / Mathf.Abs(pitch));
     }
 }

@@ -172,10 +172,11 @@ public class Hardpoint : MonoBehaviour
     }
     else if (m_IsCancelPossible)
     {
-      // This also stops the nested charge coroutine, so the charge state, bar and VFX are reset
-      // here by hand.
+      // This also stops the nested charge coroutine, so the charge state, locked target, bar and
+      // VFX are reset here by hand.
       StopAllCoroutines();
       m_ClipFireCoroutine = null;
+      m_CurrentActualTarget = null;
 
       m_IsCharging = false;
       if (null != m_ChargeBar)

@@ -28,7 +28,7 @@ public class Projectile : MonoBehaviour
     Vector3 position = m_Rigidbody.position;
     var movement = position - m_PreviousPosition;
     float distance = movement.magnitude;
-    Vector3 direction = movement / distance;
+    Vector3 direction = distance > 0f ? movement / distance : transform.forward;
     // Updated before the cast, so the sweep starts at the current position and reaches ahead by
     // last step's travel.
     m_PreviousPosition = position;

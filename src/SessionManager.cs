@@ -39,10 +39,10 @@ public class SessionManager : MonoBehaviour
       return;
     }
 
-    PlayerShip = FindAnyObjectByType<ShipBrainPlayer>().Host;
+    PlayerShip = FindAnyObjectByType<ShipBrainPlayer>().GetComponent<Ship>();
     AIShips = FindObjectsByType<ShipBrainAI>(
       FindObjectsInactive.Exclude, FindObjectsSortMode.None)
-      .Select(brain => brain.Host)
+      .Select(brain => brain.GetComponent<Ship>())
       .ToList();
     // Includes the player, so turrets can target across both factions.
     AllShips = AIShips.Append(PlayerShip).ToList();

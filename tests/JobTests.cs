@@ -101,6 +101,22 @@ public class JobTests : GameTest
     }
 
     [Fact]
+    public void TheSessionListsShipsWhoseBrainsWakeAfterIt()
+    {
+        StartLevel();
+        var scene = new GameObject("Later Scene");
+        scene.SetActive(false);
+        var node = new GameObject("Session");
+        node.transform.SetParent(scene.transform, false);
+        SessionManager session = node.AddComponent<SessionManager>();
+        Ship raider = Object.Instantiate(ShipNamed("Raider C").gameObject, scene.transform).GetComponent<Ship>();
+        scene.SetActive(true);
+        Assert.Contains(raider, session.AIShips);
+        Assert.DoesNotContain(null, session.AIShips);
+        Assert.Empty(StandIn.Errors);
+    }
+
+    [Fact]
     public void FlightMovesSprintsTurnsAndPansTheCamera()
     {
         StartLevel();

@@ -19,6 +19,21 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void ACancelledChargeDropsTheTurretsLockedTarget()
+    {
+        StartLevel("Flagship");
+        MovePlayer(0f, 20f);
+        Run("mouse 960 1000", "wait 30", "press <Mouse>/rightButton", "wait 10", "release <Mouse>/rightButton");
+        Assert.Equal(1, Count("ReticleFriendly"));
+        foreach (Ship ship in Session.AIShips)
+        {
+            ship.Kill();
+        }
+        Run("wait 10");
+        Assert.Equal(0, Count("ReticleFriendly"));
+    }
+
+    [Fact]
     public void ReleasingFireDuringTheClipLetsTheClipAndReloadFinish()
     {
         StartLevel();
