@@ -156,8 +156,8 @@ public class ShipBrainAI : ShipBrain
             else if (m_CurrentPatrolNode != null)
             {
                 // Fly towards patrol point, then proceed to next patrol point.
-                Vector2 player_position = MathUtilities.ToFlatVec2(m_CurrentPatrolNodeTransform.position);
-                SetSteeringTarget(player_position, player_position);
+                Vector2 patrol_position = MathUtilities.ToFlatVec2(m_CurrentPatrolNodeTransform.position);
+                SetSteeringTarget(patrol_position, patrol_position);
             }
             else if (Time.time >= m_PatrolSelectTimestamp)
             {
@@ -227,8 +227,8 @@ public class ShipBrainAI : ShipBrain
         m_CurrentPatrolNode = node;
         // Throws if node is null; callers must pass a real node.
         m_CurrentPatrolNodeTransform = node.GetComponent<Transform>();
-        Vector2 target_pattern_node = MathUtilities.ToFlatVec2(m_CurrentPatrolNodeTransform.position);
-        SetSteeringTarget(target_pattern_node, target_pattern_node);
+        Vector2 patrol_node_position = MathUtilities.ToFlatVec2(m_CurrentPatrolNodeTransform.position);
+        SetSteeringTarget(patrol_node_position, patrol_node_position);
     }
 
     void SetSteeringTarget(Vector2 move_target, Vector2 look_target)
