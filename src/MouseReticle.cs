@@ -36,7 +36,7 @@ public class MouseReticle : MonoBehaviour
         Vector2 mouse_position = Mouse.current.position.value;
         Ray ray = m_MainCamera.ScreenPointToRay(new Vector3(mouse_position.x, mouse_position.y, 0f));
         // Upward normal through the origin, i.e. the Y=0 plane ships move on.
-        Plane plane = new Plane(new Vector3(0f, 1f, 0f), Vector3.zero);
+        Plane plane = new Plane(Vector3.up, Vector3.zero);
 
         if (plane.Raycast(ray, out var distance))
         {
